@@ -1,0 +1,54 @@
+using System.Collections;
+using UnityEngine;
+
+public class Vehicle : MonoBehaviour
+{
+    public int speed;
+    public bool isArrived;
+    public Rigidbody rg;
+    public Vector3 StartPosition;
+    public WheelCollider[] WC;
+
+    void Start()
+    {
+        foreach (WheelCollider WC in WC)
+        {
+            WC.brakeTorque = 0;
+            WC.motorTorque = 0;
+        }
+    }
+
+    public void StartPlay()
+    {
+        foreach (WheelCollider WC in WC)
+        {
+            WC.brakeTorque = 0;
+            WC.motorTorque = speed;
+        }
+    }
+
+    public IEnumerator Restart()
+    {
+        rg.isKinematic = true;
+        foreach (WheelCollider WC in WC)
+        {
+            WC.motorTorque = 0;
+        }
+        transform.position = StartPosition;
+        transform.eulerAngles = new Vector3(0, 0, 0);
+        yield return new WaitForSeconds(.1f);
+        rg.isKinematic = false;
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (other.CompareTag("Manager"))
+        {
+            foreach(WheelCollider WC in WC)
+            {
+                WC.brakeTorque = 10000;
+                WC.motorTorque = 0;
+            }
+        }
+    }
+}
