@@ -21,6 +21,7 @@ public class Manager : MonoBehaviour
 
     public Vehicle[] V;
     public List<Block> B;
+    public Object[] O;
 
     public ParticleSystem partFinish;
     public GameObject Menu;
@@ -92,6 +93,10 @@ public class Manager : MonoBehaviour
             {
                 StartCoroutine(b.Restart());
             }
+            foreach (Object o in O)
+            {
+                StartCoroutine(o.Restart());
+            }
         }
         if (I.anim.GetCurrentAnimatorStateInfo(0).IsName("AnimInventoryOpenIdle")) { I.anim.SetTrigger("Close"); }
         yield return new WaitForSeconds(1);
@@ -106,6 +111,10 @@ public class Manager : MonoBehaviour
             {
                 b.StartPlay();
             }
+            foreach (Object o in O)
+            {
+                o.StartPlay();
+            }
         }
     }
 
@@ -117,6 +126,7 @@ public class Manager : MonoBehaviour
         {
             B.Add(GO[i].GetComponent<Block>());
         }
+        O = FindObjectsOfType<Object>();
     }
     private void OnTriggerEnter(Collider other)
     {
