@@ -11,28 +11,28 @@ public class Vehicle : MonoBehaviour
 
     void Start()
     {
-        foreach (WheelCollider WC in WC)
+        foreach (WheelCollider wc in WC)
         {
-            WC.brakeTorque = 0;
-            WC.motorTorque = 0;
+            wc.brakeTorque = 0;
+            wc.motorTorque = 0;
         }
     }
 
     public void StartPlay()
     {
-        foreach (WheelCollider WC in WC)
+        foreach (WheelCollider wc in WC)
         {
-            WC.brakeTorque = 0;
-            WC.motorTorque = speed;
+            wc.brakeTorque = 0;
+            wc.motorTorque = speed;
         }
     }
 
     public IEnumerator Restart()
     {
         rg.isKinematic = true;
-        foreach (WheelCollider WC in WC)
+        foreach (WheelCollider wc in WC)
         {
-            WC.motorTorque = 0;
+            wc.motorTorque = 0;
         }
         transform.position = StartPosition;
         transform.eulerAngles = new Vector3(0, 0, 0);
@@ -44,10 +44,10 @@ public class Vehicle : MonoBehaviour
     {
         if (other.CompareTag("Manager"))
         {
-            foreach(WheelCollider WC in WC)
+            foreach(WheelCollider wc in WC)
             {
-                WC.brakeTorque = 10000;
-                WC.motorTorque = 0;
+                wc.brakeTorque = 10000;
+                wc.motorTorque = 0;
             }
         }
     }
