@@ -48,14 +48,14 @@ public class Inventory : MonoBehaviour
         }
     }
 
-    public void  InstantiateObject(int Object)
+    public void InstantiateObject(int obj)
     {
-        if (NbObject[Object] > 0)
+        if (NbObject[obj] > 0)
         {
             M.canStart = false;
-            Instantiate(PrefabsObject[Object], Vector3.zero, Quaternion.identity);
-            NbObject[Object]--;
-            UINbObject[Object].text = NbObject[Object].ToString();
+            Instantiate(PrefabsObject[obj], Vector3.zero, Quaternion.identity);
+            NbObject[obj]--;
+            UINbObject[obj].text = NbObject[obj].ToString();
         }
     }
 }
