@@ -35,7 +35,7 @@ public class Vehicle : MonoBehaviour
             wc.motorTorque = 0;
         }
         transform.position = StartPosition;
-        transform.eulerAngles = new Vector3(0, 0, 0);
+        transform.eulerAngles = Vector3.zero;
         yield return new WaitForSeconds(.1f);
         rg.isKinematic = false;
     }

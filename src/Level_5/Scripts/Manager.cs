@@ -62,11 +62,11 @@ public class Manager : MonoBehaviour
 
         if (LoadEtape == 1)
         {
-            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, new Vector3(1, 1, 1), 0.1f);
+            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, Vector3.one, 0.1f);
         }
         else if (LoadEtape == -1)
         {
-            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, new Vector3(0, 0, 0), 0.1f);
+            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, Vector3.zero, 0.1f);
         }
     }
 
@@ -178,7 +178,7 @@ public class Manager : MonoBehaviour
         LoadEtape = -1;
         yield return new WaitForSeconds(1.5f);
         LoadEtape = 0;
-        LoadPicture.localScale = new Vector3(0, 0, 0);
+        LoadPicture.localScale = Vector3.zero;
     }
     public IEnumerator DeloadScene(string S)
     {

@@ -51,11 +51,11 @@ public class MainMenu : MonoBehaviour
 
         if (LoadEtape == 1)
         {
-            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, new Vector3(1,1,1), 0.1f);
+            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, Vector3.one, 0.1f);
         }
         else if (LoadEtape == -1)
         {
-            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, new Vector3(0,0,0), 0.1f);
+            LoadPicture.localScale = Vector3.Lerp(LoadPicture.localScale, Vector3.zero, 0.1f);
         }
     }
 
@@ -82,7 +82,7 @@ public class MainMenu : MonoBehaviour
         rg2.useGravity = true;
         yield return new WaitForSeconds(1.5f);
         LoadEtape = 0;
-        LoadPicture.localScale = new Vector3(0, 0, 0);
+        LoadPicture.localScale = Vector3.zero;
     }
     public void TriggerDeloadScene(string S)
     {
